@@ -18,6 +18,12 @@ namespace CrmSdkConsoleApplication
 
         protected OrganizationServiceProxy serviceProxy;
 
+        public static void Main(string[] args)
+        {
+            ServerConnection.Configuration config = new ServerConnection.Configuration(args);
+            new ApplicationMain().Run(config, args);
+        }//Main()
+
         /// <summary>
         /// args is not read here. The server configuration decides which organization is used.
         /// </summary>
