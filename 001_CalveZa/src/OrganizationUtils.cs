@@ -1,7 +1,12 @@
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Client;
 using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
+using System.Text;
 
 
 namespace CalveZa
@@ -23,9 +28,8 @@ namespace CalveZa
 
         protected void Initialize(string[] args)
         {
-            // Fewer than four arguments falls back to the built-in server, port and organization;
-            // the fourth argument itself is never read.
-            if (args.Length < 4)
+            // Fewer than three arguments falls back to the built-in server, port and organization.
+            if (args.Length < 3)
             {
                 organization = "AdventureWorksCycles";
                 crmServerName = "nyc-dc1";
@@ -51,9 +55,44 @@ namespace CalveZa
             // Empty credentials with no user name or password set.
             ClientCredentials passwordCredentials = new ClientCredentials();
 
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                service = new OrganizationServiceProxy(MonoOrganizationConfiguration(baseAddress), passwordCredentials);
+                return service;
+            }
             OrganizationServiceProxy orgSProxy = new OrganizationServiceProxy(baseAddress, null, passwordCredentials, null);
             service = (IOrganizationService)orgSProxy;
             return service;
+        }
+
+        /// <summary>
+        /// Under Mono the constructor above always throws NotImplementedException while importing
+        /// the service's WSDL (Mono lacks MetadataImporter.KnownContracts). So the endpoint is
+        /// described here instead, SOAP 1.2 with WS-Addressing over HTTP and no security, inside
+        /// the SDK's own organization configuration, the only kind EnableProxyTypes accepts.
+        /// </summary>
+        private static IServiceConfiguration<IOrganizationService> MonoOrganizationConfiguration(Uri baseAddress)
+        {
+            Binding binding = new CustomBinding(new TextMessageEncodingBindingElement(MessageVersion.Soap12WSAddressing10, Encoding.UTF8), new HttpTransportBindingElement());
+            ServiceEndpoint endpoint = new ServiceEndpoint(ContractDescription.GetContract(typeof(IOrganizationService)), binding, new EndpointAddress(baseAddress));
+            // Mono's ChannelFactory adds no credentials behaviour, and the SDK needs one.
+            endpoint.Behaviors.Add(new ClientCredentials());
+            ServiceEndpointDictionary endpoints = new ServiceEndpointDictionary();
+            endpoints.Add(endpoint.Name, endpoint);
+
+            Assembly sdk = typeof(OrganizationServiceProxy).Assembly;
+            BindingFlags members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            object serviceConfiguration = Activator.CreateInstance(sdk.GetType("Microsoft.Xrm.Sdk.Client.ServiceConfiguration`1").MakeGenericType(typeof(IOrganizationService)), true);
+            Dictionary<string, object> settings = new Dictionary<string, object> {
+                { "ServiceUri", baseAddress }, { "ServiceEndpoints", endpoints },
+                { "CurrentServiceEndpoint", endpoint }, { "PrimaryEndpoint", baseAddress }
+            };
+            foreach (KeyValuePair<string, object> setting in settings)
+                serviceConfiguration.GetType().GetProperty(setting.Key, members).SetValue(serviceConfiguration, setting.Value);
+
+            object organizationConfiguration = Activator.CreateInstance(sdk.GetType("Microsoft.Xrm.Sdk.Client.OrganizationServiceConfiguration"), true);
+            organizationConfiguration.GetType().GetField("service", members).SetValue(organizationConfiguration, serviceConfiguration);
+            return (IServiceConfiguration<IOrganizationService>)organizationConfiguration;
         }
     }
 }
