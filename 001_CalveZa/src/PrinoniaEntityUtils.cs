@@ -74,10 +74,11 @@ namespace CalveZa {
             return Convert.ToDecimal(input);
         }
         public static StringFormat ToStringFormat(string input) {
-            // Only Email, Text, TextArea and URL are matched. LIST_STRINGFORMAT_PHONE has no
-            // branch, so passing it throws like any unknown value.
+            // Email, Phone, Text, TextArea and URL are matched exactly; any other value throws.
             if(input == LIST_STRINGFORMAT_EMAIL) {
                 return StringFormat.Email;
+            } else if(input == LIST_STRINGFORMAT_PHONE) {
+                return StringFormat.Phone;
             } else if(input == LIST_STRINGFORMAT_TEXT) {
                 return StringFormat.Text;
             } else if(input == LIST_STRINGFORMAT_TEXTAREA) {
@@ -441,7 +442,7 @@ namespace CalveZa {
         }
 
         /// <summary>
-        /// The memo format goes through ToStringFormat, so it accepts the same four names as the
+        /// The memo format goes through ToStringFormat, so it accepts the same five names as the
         /// single-line text field.
         /// </summary>
         public static void CreateAMemo(OrganizationServiceProxy serviceProxy, string entitySchemaName,
