@@ -1,7 +1,6 @@
 using Microsoft.Xrm.Sdk;
 using Microsoft.Xrm.Sdk.Client;
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
@@ -83,12 +82,11 @@ namespace CalveZa
             Assembly sdk = typeof(OrganizationServiceProxy).Assembly;
             BindingFlags members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             object serviceConfiguration = Activator.CreateInstance(sdk.GetType("Microsoft.Xrm.Sdk.Client.ServiceConfiguration`1").MakeGenericType(typeof(IOrganizationService)), true);
-            Dictionary<string, object> settings = new Dictionary<string, object> {
-                { "ServiceUri", baseAddress }, { "ServiceEndpoints", endpoints },
-                { "CurrentServiceEndpoint", endpoint }, { "PrimaryEndpoint", baseAddress }
-            };
-            foreach (KeyValuePair<string, object> setting in settings)
-                serviceConfiguration.GetType().GetProperty(setting.Key, members).SetValue(serviceConfiguration, setting.Value);
+            Type type = serviceConfiguration.GetType();
+            type.GetProperty("ServiceUri", members).SetValue(serviceConfiguration, baseAddress);
+            type.GetProperty("ServiceEndpoints", members).SetValue(serviceConfiguration, endpoints);
+            type.GetProperty("CurrentServiceEndpoint", members).SetValue(serviceConfiguration, endpoint);
+            type.GetProperty("PrimaryEndpoint", members).SetValue(serviceConfiguration, baseAddress);
 
             object organizationConfiguration = Activator.CreateInstance(sdk.GetType("Microsoft.Xrm.Sdk.Client.OrganizationServiceConfiguration"), true);
             organizationConfiguration.GetType().GetField("service", members).SetValue(organizationConfiguration, serviceConfiguration);
