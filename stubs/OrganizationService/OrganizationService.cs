@@ -5,7 +5,6 @@
 // Start: mono OrganizationService.exe PORT (listens on 127.0.0.1:PORT for any organization name).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
@@ -121,11 +120,9 @@ namespace OrganizationServiceStub
                 reply = Envelope(envelope, "ExecuteResponse",
                     "<ExecuteResponse xmlns=\"" + Services + "\">" + Execute(envelope.Descendants(Services + "request").Single()) + "</ExecuteResponse>");
                 context.Response.StatusCode = 200;
-            } catch (Refusal refusal) {
-                reply = Envelope(envelope, "ExecuteOrganizationServiceFaultFault", Fault(refusal.ErrorCode, refusal.Message));
-                context.Response.StatusCode = 500;
             } catch (Exception ex) {
-                reply = Envelope(envelope, "ExecuteOrganizationServiceFaultFault", Fault(-2147220970, ex.Message));
+                int errorCode = ex is Refusal ? ((Refusal)ex).ErrorCode : -2147220970;
+                reply = Envelope(envelope, "ExecuteOrganizationServiceFaultFault", Fault(errorCode, ex.Message));
                 context.Response.StatusCode = 500;
             }
             byte[] body = Encoding.UTF8.GetBytes(reply);

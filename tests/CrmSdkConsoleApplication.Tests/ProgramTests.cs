@@ -116,13 +116,11 @@ namespace CrmSdkConsoleApplication.Tests
                 Entity("new_A", "user", "y", "required"), Entity("new_B", "Team", "No", "recommended"),
                 Entity("new_C", "Organization", "TRUE", "none"), Entity("new_D", "User", "", "anything") }, new string[0]);
 
-            Func<string, string, string> field = (entity, name) => server.Entities[entity].Field(name);
-            Assert.Equal(new[] { "UserOwned", "OrganizationOwned", "OrganizationOwned", "UserOwned" },
-                new[] { "new_a", "new_b", "new_c", "new_d" }.Select(e => field(e, "OwnershipType")));
-            Assert.Equal(new[] { "true", "false", "true", "false" },
-                new[] { "new_a", "new_b", "new_c", "new_d" }.Select(e => field(e, "IsActivity")));
+            StoredEntity[] entities = new[] { "new_a", "new_b", "new_c", "new_d" }.Select(e => server.Entities[e]).ToArray();
+            Assert.Equal(new[] { "UserOwned", "OrganizationOwned", "OrganizationOwned", "UserOwned" }, entities.Select(e => e.Field("OwnershipType")));
+            Assert.Equal(new[] { "true", "false", "true", "false" }, entities.Select(e => e.Field("IsActivity")));
             Assert.Equal(new[] { "ApplicationRequired", "Recommended", "None", "SystemRequired" },
-                new[] { "new_a", "new_b", "new_c", "new_d" }.Select(e => server.Entities[e].PrimaryAttribute.Field("RequiredLevel")));
+                entities.Select(e => e.PrimaryAttribute.Field("RequiredLevel")));
         }
 
         [Fact]
