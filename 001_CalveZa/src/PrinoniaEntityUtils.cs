@@ -180,8 +180,9 @@ namespace CalveZa {
                 Format = StringFormat.Text
             };
             // Unlike ToAttributeRequiredLevelManagedProperty, this branch never throws for unknown
-            // text. Anything that is not NONE, REQUIRED or RECOMMENDED, such as a misspelling,
-            // becomes SystemRequired. "Required" again maps to ApplicationRequired.
+            // text. Anything that is not NONE, REQUIRED or RECOMMENDED, such as a misspelling or an
+            // empty cell, also becomes None, since SystemRequired cannot be set on a custom
+            // attribute. "Required" again maps to ApplicationRequired.
             string temp_primaryAttributeRequiredLevel = primaryAttributeRequiredLevel.ToUpper();
             if (temp_primaryAttributeRequiredLevel == "NONE") {
                 primaryAttribute.RequiredLevel = new AttributeRequiredLevelManagedProperty(AttributeRequiredLevel.None);
@@ -189,8 +190,8 @@ namespace CalveZa {
                 primaryAttribute.RequiredLevel = new AttributeRequiredLevelManagedProperty(AttributeRequiredLevel.ApplicationRequired);
             } else if (temp_primaryAttributeRequiredLevel == "RECOMMENDED") {
                 primaryAttribute.RequiredLevel = new AttributeRequiredLevelManagedProperty(AttributeRequiredLevel.Recommended);
-            } else { // SYSTEM REQUIRED
-                primaryAttribute.RequiredLevel = new AttributeRequiredLevelManagedProperty(AttributeRequiredLevel.SystemRequired);
+            } else { // NONE
+                primaryAttribute.RequiredLevel = new AttributeRequiredLevelManagedProperty(AttributeRequiredLevel.None);
             }
 
             displayName = new Label(); // Thai and English

@@ -116,7 +116,7 @@ namespace CrmSdkConsoleApplication
             {
                 string value = input.ToUpper();
                 // "REQUIRED" maps to ApplicationRequired. Any value not listed here, including an
-                // empty cell, falls through to SystemRequired.
+                // empty cell, falls through to None: SystemRequired cannot be set on a custom field.
                 if (value == "NONE")
                     primaryField.RequiredLevel = new AttributeRequiredLevelManagedProperty(AttributeRequiredLevel.None);
                 else if (value == "REQUIRED")
@@ -124,7 +124,7 @@ namespace CrmSdkConsoleApplication
                 else if (value == "RECOMMENDED")
                     primaryField.RequiredLevel = new AttributeRequiredLevelManagedProperty(AttributeRequiredLevel.Recommended);
                 else
-                    primaryField.RequiredLevel = new AttributeRequiredLevelManagedProperty(AttributeRequiredLevel.SystemRequired);
+                    primaryField.RequiredLevel = new AttributeRequiredLevelManagedProperty(AttributeRequiredLevel.None);
             }
             else if (columnName == HEADER_P_MAXLENGTH)
             {

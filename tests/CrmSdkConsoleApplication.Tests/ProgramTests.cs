@@ -119,7 +119,7 @@ namespace CrmSdkConsoleApplication.Tests
             StoredEntity[] entities = new[] { "new_a", "new_b", "new_c", "new_d" }.Select(e => server.Entities[e]).ToArray();
             Assert.Equal(new[] { "UserOwned", "OrganizationOwned", "OrganizationOwned", "UserOwned" }, entities.Select(e => e.Field("OwnershipType")));
             Assert.Equal(new[] { "true", "false", "true", "false" }, entities.Select(e => e.Field("IsActivity")));
-            Assert.Equal(new[] { "ApplicationRequired", "Recommended", "None", "SystemRequired" },
+            Assert.Equal(new[] { "ApplicationRequired", "Recommended", "None", "None" },
                 entities.Select(e => e.PrimaryAttribute.Field("RequiredLevel")));
         }
 
