@@ -1,7 +1,8 @@
 // Stand-in for the CRM organization service (Organization.svc), for running this project where no
 // CRM server is. It is not the product: it holds one organization's entity metadata in memory and
 // answers the SOAP 1.2 Execute messages the SDK's proxy sends for CreateEntity, CreateAttribute and
-// DeleteEntity; anything else is refused with an OrganizationServiceFault.
+// DeleteEntity, refusing what a server would (a duplicate name, a missing entity, a system-required
+// level on a custom attribute); anything else is refused with an OrganizationServiceFault.
 // Start: mono OrganizationService.exe PORT (listens on 127.0.0.1:PORT for any organization name).
 using System;
 using System.Collections.Generic;
@@ -139,7 +140,7 @@ namespace OrganizationServiceStub
             Dictionary<string, XElement> parameters = request.Element(Contracts + "Parameters").Elements()
                 .ToDictionary(p => (string)p.Element(Generic + "key"), p => p.Element(Generic + "value"));
             if (requestName == "CreateEntity") {
-                StoredEntity entity = new StoredEntity(parameters["Entity"], new StoredAttribute(parameters["PrimaryAttribute"]));
+                StoredEntity entity = new StoredEntity(parameters["Entity"], Custom(parameters["PrimaryAttribute"]));
                 string logicalName = entity.SchemaName.ToLower();
                 if (Entities.ContainsKey(logicalName))
                     throw new Refusal(-2147192813, "An entity with the specified name already exists. Specify a unique name: " + entity.SchemaName);
@@ -153,7 +154,7 @@ namespace OrganizationServiceStub
                 return Result(requestName, Id("EntityId", entity.Id) + Id("AttributeId", entity.PrimaryAttribute.Id));
             } else if (requestName == "CreateAttribute") {
                 string entityName = (string)parameters["EntityName"];
-                StoredAttribute attribute = new StoredAttribute(parameters["Attribute"]);
+                StoredAttribute attribute = Custom(parameters["Attribute"]);
                 if (!Entities.ContainsKey(entityName))
                     throw new Refusal(-2147220969, "Could not find an entity with the logical name " + entityName);
                 if (Entities[entityName].Attributes.ContainsKey(attribute.SchemaName.ToLower()))
@@ -169,6 +170,15 @@ namespace OrganizationServiceStub
                 return Result(requestName, "");
             }
             throw new Refusal(-2147220970, "The request " + requestName + " is not supported by this organization service");
+        }
+
+        /// <summary>An attribute a request creates; the system-required level is kept for system attributes.</summary>
+        static StoredAttribute Custom(XElement metadata)
+        {
+            StoredAttribute attribute = new StoredAttribute(metadata);
+            if (attribute.Field("RequiredLevel") == "SystemRequired")
+                throw new Refusal(-2147220970, "The required level SystemRequired cannot be set on the custom attribute " + attribute.SchemaName);
+            return attribute;
         }
 
         static string Result(string responseName, string results)
