@@ -145,7 +145,8 @@ namespace CrmSdkConsoleApplication
 
         /// <summary>
         /// Creates every entity listed in fileName, then each entity's attributes from the file
-        /// named in its AttributeFile column, and finally offers to delete the entities it listed.
+        /// named in its AttributeFile column, and finally deletes the entities it listed: with
+        /// promptForDelete, only when the user agrees.
         /// </summary>
         public void CreateEntityFromCSVFile(Microsoft.Xrm.Sdk.Client.OrganizationServiceProxy serviceProxy, bool promptForDelete, string fileName)
         {
@@ -263,12 +264,16 @@ namespace CrmSdkConsoleApplication
                     Console.WriteLine();
                 }
 
+                // Without a prompt the listed entities are deleted.
                 var yes = true;
-                Console.Write("\nDo you want these custom entities deleted? (y/n): ");
-                string answer = Console.ReadLine();
-                // Only an answer that starts with y or Y deletes anything. Any other input leaves
-                // the created entities on the server.
-                yes = answer.StartsWith("y") || answer.StartsWith("Y");
+                if (promptForDelete)
+                {
+                    Console.Write("\nDo you want these custom entities deleted? (y/n): ");
+                    string answer = Console.ReadLine();
+                    // Only an answer that starts with y or Y deletes anything. Any other input leaves
+                    // the created entities on the server.
+                    yes = answer.StartsWith("y") || answer.StartsWith("Y");
+                }
                 if (!yes)
                 {
                     Console.WriteLine("\n!! BYE !!");
