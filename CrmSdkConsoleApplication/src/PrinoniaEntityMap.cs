@@ -1,5 +1,6 @@
 using System;
 using LanroRen;
+using CalveZa;
 using Microsoft.Xrm.Sdk.Metadata;
 using Microsoft.Xrm.Sdk;
 
@@ -49,16 +50,16 @@ namespace CrmSdkConsoleApplication
                 // Reuses any Label already set by the Thai column, so both languages end up in one
                 // Label instead of one replacing the other.
                 Label l = entity.DisplayName != null ? entity.DisplayName : new Label();
-                // 1033 is the English (United States) locale ID. The CRM SDK keys each
-                // LocalizedLabel by its LCID.
-                LocalizedLabel ll = new LocalizedLabel(input, 1033);
+                // ENGLISH_LANGUAGE_CODE is 1033, the English (United States) locale ID. The CRM
+                // SDK keys each LocalizedLabel by its LCID.
+                LocalizedLabel ll = new LocalizedLabel(input, PrinoniaEntityUtils.ENGLISH_LANGUAGE_CODE);
                 l.LocalizedLabels.Add(ll);
                 entity.DisplayName = l;
             }
             else if (columnName == HEADER_DISPLAYCOLLECTIONAME_EN)
             {
                 Label l = entity.DisplayCollectionName != null ? entity.DisplayCollectionName : new Label();
-                LocalizedLabel ll = new LocalizedLabel(input, 1033);
+                LocalizedLabel ll = new LocalizedLabel(input, PrinoniaEntityUtils.ENGLISH_LANGUAGE_CODE);
                 l.LocalizedLabels.Add(ll);
                 entity.DisplayCollectionName = l;
             }
@@ -66,21 +67,21 @@ namespace CrmSdkConsoleApplication
             {
                 // A description is given in one language only, so it is assigned outright rather
                 // than merged into an existing Label.
-                entity.Description = new Label(input, 1033);
+                entity.Description = new Label(input, PrinoniaEntityUtils.ENGLISH_LANGUAGE_CODE);
             }
             else if (columnName == HEADER_DISPLAYNAME_TH)
             {
                 Label l = entity.DisplayName != null ? entity.DisplayName : new Label();
-                // 1054 is the Thai locale ID. It is added alongside any English label already on
-                // DisplayName.
-                LocalizedLabel ll = new LocalizedLabel(input, 1054);
+                // THAI_LANGUAGE_CODE is 1054, the Thai locale ID. It is added alongside any English
+                // label already on DisplayName.
+                LocalizedLabel ll = new LocalizedLabel(input, PrinoniaEntityUtils.THAI_LANGUAGE_CODE);
                 l.LocalizedLabels.Add(ll);
                 entity.DisplayName = l;
             }
             else if (columnName == HEADER_DISPLAYCOLLECTIONNAME_TH)
             {
                 Label l = entity.DisplayCollectionName != null ? entity.DisplayCollectionName : new Label();
-                LocalizedLabel ll = new LocalizedLabel(input, 1054);
+                LocalizedLabel ll = new LocalizedLabel(input, PrinoniaEntityUtils.THAI_LANGUAGE_CODE);
                 l.LocalizedLabels.Add(ll);
                 entity.DisplayCollectionName = l;
             }
@@ -140,18 +141,18 @@ namespace CrmSdkConsoleApplication
             else if (columnName == HEADER_P_DISPLAYNAME_EN)
             {
                 Label l = primaryField.DisplayName != null ? primaryField.DisplayName : new Label();
-                LocalizedLabel ll = new LocalizedLabel(input, 1033);
+                LocalizedLabel ll = new LocalizedLabel(input, PrinoniaEntityUtils.ENGLISH_LANGUAGE_CODE);
                 l.LocalizedLabels.Add(ll);
                 primaryField.DisplayName = l;
             }
             else if (columnName == HEADER_P_DESCRIPTION_EN)
             {
-                primaryField.Description = new Label(input, 1033);
+                primaryField.Description = new Label(input, PrinoniaEntityUtils.ENGLISH_LANGUAGE_CODE);
             }
             else if (columnName == HEADER_P_DISPLAYNAME_TH)
             {
                 Label l = primaryField.DisplayName != null ? primaryField.DisplayName : new Label();
-                LocalizedLabel ll = new LocalizedLabel(input, 1054);
+                LocalizedLabel ll = new LocalizedLabel(input, PrinoniaEntityUtils.THAI_LANGUAGE_CODE);
                 l.LocalizedLabels.Add(ll);
                 primaryField.DisplayName = l;
             }
