@@ -255,14 +255,14 @@ namespace CalveZa {
             metadata.Description = new Label(description, ENGLISH_LANGUAGE_CODE);
 
             // EXECUTE
-            CreateAttributeRequest createBooleanAttributeRequest = new CreateAttributeRequest {
+            CreateAttributeRequest createAttributeRequest = new CreateAttributeRequest {
                 EntityName = entitySchemaName, // The logical name of the entity that owns the attribute
                 Attribute = metadata
             };
 
             // Execute sends the request synchronously and raises the service fault if the server
             // rejects it, for example when the schema name is already in use.
-            serviceProxy.Execute(createBooleanAttributeRequest);
+            serviceProxy.Execute(createAttributeRequest);
         }
 
         public static void CreateABoolean(OrganizationServiceProxy serviceProxy, string entitySchemaName,
@@ -326,13 +326,13 @@ namespace CalveZa {
             };
 
             // EXECUTE
-            CreateAttributeRequest createBooleanAttributeRequest = new CreateAttributeRequest {
+            CreateAttributeRequest createAttributeRequest = new CreateAttributeRequest {
                 EntityName = entitySchemaName, // The logical name of the entity that owns the attribute
                 Attribute = metadata
             };
 
             // Execute the request.
-            serviceProxy.Execute(createBooleanAttributeRequest);
+            serviceProxy.Execute(createAttributeRequest);
         }
 
         /// <summary>
@@ -365,13 +365,13 @@ namespace CalveZa {
             };
 
             // EXECUTE
-            CreateAttributeRequest createBooleanAttributeRequest = new CreateAttributeRequest {
+            CreateAttributeRequest createAttributeRequest = new CreateAttributeRequest {
                 EntityName = entitySchemaName, // The logical name of the entity that owns the attribute
                 Attribute = metadata
             };
 
             // Execute the request.
-            serviceProxy.Execute(createBooleanAttributeRequest);
+            serviceProxy.Execute(createAttributeRequest);
         }
 
         public static void CreateADecimal(OrganizationServiceProxy serviceProxy, string entitySchemaName,
@@ -398,13 +398,13 @@ namespace CalveZa {
             };
 
             // EXECUTE
-            CreateAttributeRequest createBooleanAttributeRequest = new CreateAttributeRequest {
+            CreateAttributeRequest createAttributeRequest = new CreateAttributeRequest {
                 EntityName = entitySchemaName, // The logical name of the entity that owns the attribute
                 Attribute = metadata
             };
 
             // Execute the request.
-            serviceProxy.Execute(createBooleanAttributeRequest);
+            serviceProxy.Execute(createAttributeRequest);
         }
         /// <summary>
         /// Bounds may be given with a fractional part. They are rounded toward positive infinity
@@ -433,13 +433,13 @@ namespace CalveZa {
             };
 
             // EXECUTE
-            CreateAttributeRequest createBooleanAttributeRequest = new CreateAttributeRequest {
+            CreateAttributeRequest createAttributeRequest = new CreateAttributeRequest {
                 EntityName = entitySchemaName, // The logical name of the entity that owns the attribute
                 Attribute = metadata
             };
 
             // Execute the request.
-            serviceProxy.Execute(createBooleanAttributeRequest);
+            serviceProxy.Execute(createAttributeRequest);
         }
 
         /// <summary>
@@ -471,13 +471,13 @@ namespace CalveZa {
             };
 
             // EXECUTE
-            CreateAttributeRequest createBooleanAttributeRequest = new CreateAttributeRequest {
+            CreateAttributeRequest createAttributeRequest = new CreateAttributeRequest {
                 EntityName = entitySchemaName, // The logical name of the entity that owns the attribute
                 Attribute = metadata
             };
 
             // Execute the request.
-            serviceProxy.Execute(createBooleanAttributeRequest);
+            serviceProxy.Execute(createAttributeRequest);
         }
 
         /// <summary>
@@ -509,13 +509,13 @@ namespace CalveZa {
             };
 
             // EXECUTE
-            CreateAttributeRequest createBooleanAttributeRequest = new CreateAttributeRequest {
+            CreateAttributeRequest createAttributeRequest = new CreateAttributeRequest {
                 EntityName = entitySchemaName, // The logical name of the entity that owns the attribute
                 Attribute = metadata
             };
 
             // Execute the request.
-            serviceProxy.Execute(createBooleanAttributeRequest);
+            serviceProxy.Execute(createAttributeRequest);
         }
 
     }
