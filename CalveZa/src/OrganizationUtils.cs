@@ -59,8 +59,7 @@ namespace CalveZa
                 service = new OrganizationServiceProxy(MonoOrganizationConfiguration(baseAddress), passwordCredentials);
                 return service;
             }
-            OrganizationServiceProxy orgSProxy = new OrganizationServiceProxy(baseAddress, null, passwordCredentials, null);
-            service = (IOrganizationService)orgSProxy;
+            service = new OrganizationServiceProxy(baseAddress, null, passwordCredentials, null);
             return service;
         }
 

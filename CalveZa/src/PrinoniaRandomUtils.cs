@@ -18,7 +18,7 @@ namespace CalveZa
             {
                 // Next's upper bound is exclusive, so 65..90 gives only the letters A to Z; zero
                 // or negative digit returns an empty string.
-                ch = Convert.ToChar(Convert.ToInt32(rnd.Next(65, 91)));
+                ch = Convert.ToChar(rnd.Next(65, 91));
                 randomString = randomString + ch;
             }
             return randomString;
@@ -33,7 +33,7 @@ namespace CalveZa
             for (int i = 0; i < digit; i++)
             {
                 // Codes from '0' up to but not including '0'+10 give one of the ten digits 0 to 9.
-                ch = Convert.ToChar(Convert.ToInt32(rnd.Next(intZero, intZero + 10)));
+                ch = Convert.ToChar(rnd.Next(intZero, intZero + 10));
                 randomString = randomString + ch;
             }
             return randomString;
@@ -43,8 +43,7 @@ namespace CalveZa
         {
             // Parts are joined with no separators, e.g. "66", "2" and 7 digits give a 10-character
             // string.
-            string phoneNumber = countryCode + areaCode + RandomNumber(digit);
-            return phoneNumber;
+            return countryCode + areaCode + RandomNumber(digit);
         }
 
         public static int RandomInt(int min, int max)
