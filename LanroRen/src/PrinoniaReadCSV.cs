@@ -10,61 +10,61 @@ namespace LanroRen
         public bool ReadRow(PrinoniaCSVRow row)
         {
             // End of stream or a blank line returns false, so ReadFile stops there.
-            row.cell = ReadLine();
-            if (String.IsNullOrEmpty(row.cell))
+            row.line = ReadLine();
+            if (String.IsNullOrEmpty(row.line))
                 return false;
 
             int pos = 0;
-            int rows = 0;
+            int cellCount = 0;
 
-            while (pos < row.cell.Length)
+            while (pos < row.line.Length)
             {
                 string cell;
-                if (row.cell[pos] == '"')
+                if (row.line[pos] == '"')
                 {
                     pos++;
                     int start = pos;
-                    while (pos < row.cell.Length)
+                    while (pos < row.line.Length)
                     {
                         // A doubled quote is an escaped quote, so skip both. Otherwise step back
                         // onto the closing quote. `"a""b",c` gives `a"b`.
-                        if (row.cell[pos] == '"')
+                        if (row.line[pos] == '"')
                         {
                             pos++;
-                            if (pos >= row.cell.Length || row.cell[pos] != '"')
+                            if (pos >= row.line.Length || row.line[pos] != '"')
                             { pos--; break; }
                         }
                         pos++;
                     }
                     // With no closing quote, the field runs to the end of the line.
-                    cell = row.cell.Substring(start, pos - start);
+                    cell = row.line.Substring(start, pos - start);
                     cell = cell.Replace("\"\"", "\""); 
                 }
                 else
                 {
                     int start = pos;
-                    while (pos < row.cell.Length && row.cell[pos] != ',')
+                    while (pos < row.line.Length && row.line[pos] != ',')
                         pos++; 
-                    cell = row.cell.Substring(start, pos - start);
+                    cell = row.line.Substring(start, pos - start);
                 }
                 // Overwrites earlier entries so one row object can be reused for every line.
-                if (rows < row.Count)
-                    row[rows] = cell;
+                if (cellCount < row.Count)
+                    row[cellCount] = cell;
                 else
                     row.Add(cell);
-                rows++;
+                cellCount++;
 
                 // Drops any text between a closing quote and the next comma. A trailing comma adds
                 // no empty last field.
-                while (pos < row.cell.Length && row.cell[pos] != ',')
+                while (pos < row.line.Length && row.line[pos] != ',')
                     pos++;
-                if (pos < row.cell.Length)
+                if (pos < row.line.Length)
                     pos++;
             }
 
             // Removes fields left over from a longer previous line.
-            while (rows < row.Count)
-                row.RemoveAt(rows);
+            while (cellCount < row.Count)
+                row.RemoveAt(cellCount);
 
             return (row.Count > 0);
         }
@@ -99,11 +99,10 @@ namespace LanroRen
                 while (ReadRow(row))
                 {
                     i = 0;
-                    foreach (string name in row)
+                    foreach (string cell in row)
                     {
-                        column = new PrinoniaColumn();
                         columns[i].cellCount++;
-                        columns[i].cells.Add(name);
+                        columns[i].cells.Add(cell);
                         i++;
                     }
                 }

@@ -25,8 +25,8 @@ namespace LanroRen
                     builder.Append(cell);
                 firstcell = false;
             }
-            row.cell = builder.ToString();
-            WriteLine(row.cell);
+            row.line = builder.ToString();
+            WriteLine(row.line);
         }
     }
 }
