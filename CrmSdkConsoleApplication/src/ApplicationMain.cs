@@ -55,10 +55,10 @@ namespace CrmSdkConsoleApplication
                     //
                     // create entity
                     //
-                    PrinoniaCreateEntitiesFromFiles calveZa = new PrinoniaCreateEntitiesFromFiles();
+                    PrinoniaCreateEntitiesFromFiles createEntitiesFromFiles = new PrinoniaCreateEntitiesFromFiles();
                     // The relative file name is resolved against the process working directory, so
                     // the tool must be started from the folder that holds m_entities.csv.
-                    calveZa.CreateEntityFromCSVFile(serviceProxy, true, "m_entities.csv");
+                    createEntitiesFromFiles.CreateEntityFromCSVFile(serviceProxy, true, "m_entities.csv");
                 }//using (serviceProxy) {}
             }
             catch (Exception ex)

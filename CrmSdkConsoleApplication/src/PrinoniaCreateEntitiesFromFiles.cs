@@ -179,9 +179,6 @@ namespace CrmSdkConsoleApplication
                     // having the same number of cells.
                     for (int i = 0; i < entities[0].cellCount; i++)
                     {
-                        var entity = new EntityMetadata();
-                        var primaryField = new StringAttributeMetadata();
-
                         //
                         // Create an entity
                         //
@@ -285,8 +282,6 @@ namespace CrmSdkConsoleApplication
                 // above. A failed delete ends the loop through the outer handler.
                 for (int i = 0; i < entities[0].cellCount; i++)
                 {
-                    var entity = new EntityMetadata();
-                    var primaryField = new StringAttributeMetadata();
                     // Deletion takes the logical name, which is the schema name in lowercase. For
                     // example, "new_Project" becomes "new_project".
                     string logicalName = PrinoniaCSVUtils.GetStringValue(i, entities, "SchemaName").ToLower();
